@@ -5,10 +5,10 @@
  * value is no longer among them, the first item (or default) is selected.
  */
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using BaseUtil.Net.Collections;
 using BaseUtil.Net.Lock;
+using BaseUtil.Net.Math;
 using BaseUtil.Net.Unit;
 
 namespace BaseUtil.Net.Value
@@ -89,14 +89,14 @@ namespace BaseUtil.Net.Value
         private void Select(int index)
         {
             if (IsEmpty) return;
-            Value = AvailableValues[System.Math.Max(index, 0)];
+            Value = AvailableValues[index];
         }
 
         private int IndexOf(T value)
         {
             for (var i = 0; i < AvailableValues.Count; i++)
             {
-                if (EqualityComparer<T>.Default.Equals(AvailableValues[i], value)) return i;
+                if (DefaultGenericValueComparer<T>.AreEquals(AvailableValues[i], value)) return i;
             }
             return -1;
         }
