@@ -27,7 +27,7 @@ namespace BaseUtil.Net.Value.Presentation
         public bool IsReadOnly => true;
         public UnitType Unit { get; }
         public T Value { get => default(T); set => throw new InvalidOperationException("Should not change selection of an empty choice"); }
-        public DebugInformation DebugInformation { get => EmptyChoiceProperty.DebugInformation; set => EmptyChoiceProperty.DebugInformation = value; }
+        public DebugInformation DebugInformation { get; set; }
         /// <summary>
         /// Handlers are discarded, which matches a value that can never change.
         /// </summary>

@@ -117,6 +117,12 @@ namespace BaseUtil.Net.Value.Presentation.Tests
             Assert.True(choice.IsEmpty);
             Assert.Empty(choice.AvailableValues);
             Assert.Throws<InvalidOperationException>(() => choice.SelectNext());
+
+            var increments = numeric.IncrementsChoice;
+            var debug = new DebugInformation(1, "Owner");
+            Assert.Null(increments.DebugInformation);
+            increments.DebugInformation = debug;
+            Assert.Same(debug, increments.DebugInformation);
         }
     }
 }
