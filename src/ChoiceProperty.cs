@@ -88,16 +88,24 @@ namespace BaseUtil.Net.Value.Presentation
         { 
             bool activateLog = Logger.IsEnabled;
             DeactivateLog();
-            var oldValue = ChoiceValue.Value;
-            ChoiceValue.Value = value;
-            // Compares against what the choice holds after the write, so the callback fires only
-            // if the stored value actually moved; for example, writing 5 over 5 does not fire it.
-            if (!DefaultGenericValueComparer<T>.AreEquals(oldValue, ChoiceValue.Value))
+            try
             {
-                _valueChangedCallback?.Invoke();
+                var oldValue = ChoiceValue.Value;
+                ChoiceValue.Value = value;
+                // Compares against what the choice holds after the write, so the callback fires
+                // only if the stored value actually moved; for example, writing 5 over 5 does not
+                // fire it.
+                if (!DefaultGenericValueComparer<T>.AreEquals(oldValue, ChoiceValue.Value))
+                {
+                    _valueChangedCallback?.Invoke();
+                }
             }
-            if (activateLog)
-                ActivateLog();
+            finally
+            {
+                // Also runs when the choice refuses the value, so logging is not left off.
+                if (activateLog)
+                    ActivateLog();
+            }
             this.LogSetValue(value);
         }
 

@@ -2,8 +2,9 @@
  * Exposes a choice of TValue items as a choice of TProperty by wrapping an internal
  * ChoiceProperty<TValue> and converting values as they pass in and out. Reads of Value go through
  * ConvertBack and writes go through Convert. AvailableValues is a synchronized list that converts
- * each item of the wrapped choice's list. Selection moves, colour, availability, read-only state
- * and debug data pass straight to the inner property, whose PropertyChanged events are re-raised
+ * each item of the wrapped choice's list. Selection moves, colour, availability, read-only state,
+ * debug data, logger, source ownership and the change callback pass straight to the inner
+ * property, whose PropertyChanged events are re-raised
  * with this object as sender. Replacing ChoiceValue re-points the converted list and the inner
  * property inside one scope of a shared notification lock.
  */
@@ -36,14 +37,14 @@ namespace BaseUtil.Net.Value.Presentation
 
         public ConvertibleChoiceProperty(IChoiceValue<TValue> choiceValue, INotificationLock notificationLock,
             IConverter<TProperty, TValue> converter, [CallerMemberName] string callerName = null,
-            IObservableValue<bool> externalReadOnly = null)
+            IObservableValue<bool> externalReadOnly = null, Action valueChangedCallback = null)
         {
             if (converter == null) throw new ArgumentNullException($"ChoiceProperty ctor : The converter \"{nameof(converter)}\" has to be non null. ");
 
             _converter = converter;
             // This must run before the next line, because the NotificationLock property read there
             // returns the lock held by _localChoiceProperty.
-            _localChoiceProperty = new ChoiceProperty<TValue>(choiceValue, notificationLock, callerName, externalReadOnly);
+            _localChoiceProperty = new ChoiceProperty<TValue>(choiceValue, notificationLock, callerName, externalReadOnly, valueChangedCallback);
             _notificationLock = new NotificationLock(NotificationLock);
             // choiceValue must be non-null, since its AvailableValues is read here to seed the
             // converted list.
@@ -144,6 +145,21 @@ namespace BaseUtil.Net.Value.Presentation
         {
             get => _localChoiceProperty.DebugInformation;
             set => _localChoiceProperty.DebugInformation = value;
+        }
+
+        /// <summary>
+        /// Held by the inner property, which disposes the source with itself when this is true.
+        /// </summary>
+        public bool IsSourceOwner
+        {
+            get => _localChoiceProperty.IsSourceOwner;
+            internal set => _localChoiceProperty.IsSourceOwner = value;
+        }
+
+        public ILogger Logger
+        {
+            get => _localChoiceProperty.Logger;
+            set => _localChoiceProperty.Logger = value;
         }
 
         public void Dispose()

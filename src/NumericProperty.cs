@@ -44,6 +44,11 @@ namespace BaseUtil.Net.Value.Presentation
 		private IObservableValue<UnitType> _unitTypeSource;
 		private IIncrementer<T> _incrementer;
 		/// <summary>
+		/// The incrementer borrowed from the property this one was copied from; it belongs to that
+		/// property, so this one never disposes it.
+		/// </summary>
+		private readonly IIncrementer<T> _sharedIncrementer;
+		/// <summary>
 		/// In ChangeUnitType this fires before the converter is retargeted, so listeners already
 		/// see the new Unit while conversions still use the old target.
 		/// </summary>
@@ -88,8 +93,9 @@ namespace BaseUtil.Net.Value.Presentation
 
         /// <summary>
         /// Reuses the other property's bounded value, converter and incrementer instances and
-        /// subscribes its own handlers to them. It takes the source-driven or fixed-unit path the
-        /// same way the two other constructors do.
+        /// subscribes its own handlers to them; the incrementer stays the other property's to
+        /// dispose. It takes the source-driven or fixed-unit path the same way the two other
+        /// constructors do.
         /// </summary>
         internal NumericProperty(NumericProperty<T> otherNumericProperty)
             : base(otherNumericProperty)
@@ -106,6 +112,7 @@ namespace BaseUtil.Net.Value.Presentation
                 Initialize(otherNumericProperty._boundedValue, otherNumericProperty._incrementer);
             }
             _valueChangedCallback = otherNumericProperty._valueChangedCallback;
+            _sharedIncrementer = otherNumericProperty._incrementer;
             // Written to the field directly, so no DecimalDigits notification is raised.
             _decimalDigits = otherNumericProperty.DecimalDigits;
         }
@@ -251,8 +258,8 @@ namespace BaseUtil.Net.Value.Presentation
 			{
                 // The new converter's source unit must equal the bounded value's unit, or
                 // SettingsPropertyWrongTypeException is thrown. Unit is taken from the converter's
-                // target unit without any notification, and the Changed handler moves from the old
-                // converter to the new one.
+                // target unit, the Changed handler moves from the old converter to the new one, and
+                // every property is re-raised.
                 if (value == null) throw new NotSupportedException("UnitConverter cannot be null");
                 if (!(value.SourceUnit == _boundedValue.Unit)) throw new SettingsPropertyWrongTypeException("The unitTypeConverter.SourceUnit : " +
                                                                            $"{nameof(value.SourceUnit)}" +
@@ -262,6 +269,7 @@ namespace BaseUtil.Net.Value.Presentation
 				_unitConverter.Changed -= OnUnitConverterChanged;
 				_unitConverter = value;
 				_unitConverter.Changed += OnUnitConverterChanged;
+				RaiseAll();
 			}
 		}
 
@@ -323,7 +331,7 @@ namespace BaseUtil.Net.Value.Presentation
 		/// All checks run before any field changes, so bad arguments leave the property as it was.
 		/// Unregistering must come before the assignments because it detaches from the current
 		/// BoundedValue. Unit is taken from the converter's target unit, and the old incrementer is
-		/// disposed unless it is the same instance.
+		/// disposed unless it is the same instance or a borrowed one.
 		/// </summary>
 		public virtual void Swap([NotNull] IBoundedValue<T> boundedValue, [NotNull] IUnitConverter<T> converter, [NotNull] IIncrementer<T> incrementer)
 		{
@@ -351,8 +359,9 @@ namespace BaseUtil.Net.Value.Presentation
 
 		/// <summary>
 		/// Detaches from the converter, the unit source and the increments, disposes the
-		/// incrementer, and disposes the bounded value only when IsSourceOwner is set. The base
-		/// call then removes the bounded-value and read-only subscriptions.
+		/// incrementer unless it is borrowed from the property this one was copied from, and
+		/// disposes the bounded value only when IsSourceOwner is set. The base call then removes
+		/// the bounded-value and read-only subscriptions.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
@@ -670,7 +679,8 @@ namespace BaseUtil.Net.Value.Presentation
 
 		/// <summary>
 		/// Both increments handlers are detached behind null checks. With disposeIncrementer false,
-		/// the field keeps the old incrementer until the caller replaces it.
+		/// or for the incrementer borrowed by a copy, the field keeps the old incrementer until the
+		/// caller replaces it, and it is not disposed.
 		/// </summary>
 		private void UnregisterAndDisposeIncrementer(bool disposeIncrementer)
 		{
@@ -680,7 +690,7 @@ namespace BaseUtil.Net.Value.Presentation
 				_incrementer.Increments.AvailableValues.CollectionChanged -= OnIncrementsChanged;
 			if(_incrementer.Increments != null)
 				_incrementer.Increments.PropertyChanged -= OnIncrementsPropertyChanged;
-			if (disposeIncrementer)
+			if (disposeIncrementer && _incrementer != _sharedIncrementer)
 			{
 				_incrementer.Dispose();
 				_incrementer = null;

@@ -76,9 +76,9 @@ namespace BaseUtil.Net.Value.Presentation
 			get
 			{
 				// Shares _isReadOnly with IsReadOnly, so setting IsAvailable to true clears the
-				// own read-only flag. Example: a false flag and a writable value give IsAvailable
-				// true.
-				return !_isReadOnly && !IsValueReadOnly();
+				// own read-only flag. Example: a false flag, a writable value and no set external
+				// flag give IsAvailable true.
+				return !_isReadOnly && !IsValueReadOnly() && !IsExternalReadOnly;
 			}
 			set
 			{
@@ -203,6 +203,8 @@ namespace BaseUtil.Net.Value.Presentation
         {
             if (_externalReadOnly != null)
             {
+                // Removed first, so a repeated registration still leaves a single subscription.
+                _externalReadOnly.ValueChanged -= OnExternalReadOnlyValueChanged;
                 _externalReadOnly.ValueChanged += OnExternalReadOnlyValueChanged;
             }
         }

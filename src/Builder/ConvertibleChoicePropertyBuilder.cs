@@ -4,8 +4,8 @@
  * new so that they return this derived type. Each one forwards to the base setter that stores the
  * value. BuildResult requires both a source and a converter. It logs creation details that include
  * the converter before it creates the property. The property is built with the colour, read-only
- * flag and debug information, together with the source, the lock, the converter, the owner name
- * and the external read-only flag.
+ * flag and debug information, together with the source, the lock, the converter, the owner name,
+ * the external read-only flag, the change callback, the source ownership and the logger.
  */
 using System;
 using System.Runtime.CompilerServices;
@@ -98,11 +98,13 @@ namespace BaseUtil.Net.Value.Presentation.Builder
             // The creation details are built and logged before the property exists, so they
             // describe the settings in use at this build.
             _logHandlerBuilder.Log(BuildCreationDetails(debugInformation));
-            var property = new ConvertibleChoiceProperty<T1, T2>(ChoiceValue, NotificationLock, _converter, OwnerName, ExternalReadOnly)
+            var property = new ConvertibleChoiceProperty<T1, T2>(ChoiceValue, NotificationLock, _converter, OwnerName, ExternalReadOnly, _basePropertyBuilder.ValueChangedCallback)
             {
                 Color = _basePropertyBuilder.Color,
                 IsReadOnly = _basePropertyBuilder.IsReadOnly,
-                DebugInformation = debugInformation
+                DebugInformation = debugInformation,
+                IsSourceOwner = _basePropertyBuilder.SourceOwnership,
+                Logger = Logger ?? NoLogger.Instance()
             };
             return property;
         }

@@ -31,6 +31,12 @@ namespace BaseUtil.Net.Value.Presentation.Tests
             public void DeactivateLog() => IsEnabled = false;
         }
 
+        private class Unchanged : IConverter<string, string>
+        {
+            public string Convert(string value) => value;
+            public string ConvertBack(string value) => value;
+        }
+
         private class FixedIds : IIdGenerator<int>
         {
             public int GetNext() => 42;
@@ -76,13 +82,20 @@ namespace BaseUtil.Net.Value.Presentation.Tests
         }
 
         [Fact]
-        public void ConvertibleChoicePropertyBuilderRequiresConverter()
+        public void ConvertibleChoicePropertyBuilderRequiresConverterAndPassesSettings()
         {
-            var choiceValue = new LocalChoicePropertyBuilder<string>().SetAvailableItems(new[] { "a" }.AsEnumerable()).BuildResult().ChoiceValue;
+            var choiceValue = new LocalChoicePropertyBuilder<string>().SetAvailableItems(new[] { "a", "b" }.AsEnumerable()).BuildResult().ChoiceValue;
             var builder = new ConvertibleChoicePropertyBuilder<string, string>().SetSourceValue(choiceValue).SetColor(new Color(9, 9, 9, 9)).SetReadonly(true);
 
             Assert.Throws<ArgumentNullException>(() => builder.BuildResult());
             Assert.Throws<ArgumentException>(() => new LocalChoicePropertyBuilder<string>().SetAvailableItems(new string[0].AsEnumerable()));
+
+            var callbacks = 0;
+            builder.SetReadonly(false).SetValueChangedCallback(() => callbacks++).SetSourceOwnership(true);
+            var property = builder.SetConverter(new Unchanged()).BuildResult();
+            property.Value = "b";
+            Assert.Equal(1, callbacks);
+            Assert.True(property.IsSourceOwner);
         }
 
         [Fact]

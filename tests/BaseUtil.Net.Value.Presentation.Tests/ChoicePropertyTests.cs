@@ -20,6 +20,12 @@ namespace BaseUtil.Net.Value.Presentation.Tests
             public string ConvertBack(int value) => value.ToString();
         }
 
+        private class ReRegistering : ChoiceProperty<string>
+        {
+            public ReRegistering(IChoiceValue<string> choiceValue, IObservableValue<bool> externalReadOnly) : base(choiceValue, null, "Owner", externalReadOnly) { }
+            public void RegisterAgain() => RegisterToPropertyChanged(ChoiceValue);
+        }
+
         private static ChoiceProperty<string> Build(params string[] items)
         {
             return new LocalChoicePropertyBuilder<string>().SetAvailableItems(items.AsEnumerable()).BuildResult("Mode");
@@ -69,6 +75,15 @@ namespace BaseUtil.Net.Value.Presentation.Tests
             var lockedValue = new LocalChoicePropertyBuilder<string>().SetAvailableItems(new[] { "a", "b" }.AsEnumerable())
                 .SetReadOnly(new LocalValueAccessor<bool>(true)).BuildResult();
             Assert.Throws<InvalidOperationException>(() => lockedValue.SelectNext());
+
+            var external = new ObservableValue<bool>(false);
+            var externallyLocked = new ReRegistering(Build("a", "b").ChoiceValue, external);
+            externallyLocked.RegisterAgain();
+            var changed = new List<string>();
+            externallyLocked.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            external.Value = true;
+            Assert.False(externallyLocked.IsAvailable);
+            Assert.Equal(new[] { "IsAvailable", "IsReadOnly" }, changed);
         }
 
         [Fact]

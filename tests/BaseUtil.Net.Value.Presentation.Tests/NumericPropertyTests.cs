@@ -87,10 +87,14 @@ namespace BaseUtil.Net.Value.Presentation.Tests
                 Builder().SetUnitConverter(new UnitConverter<double>(UnitType.Millimeter, UnitType.Second)).BuildResult());
 
             var property = Builder().BuildResult();
+            var changed = new List<string>();
+            property.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             Assert.Throws<SettingsPropertyWrongTypeException>(() => property.UnitConverter = new UnitConverter<double>(UnitType.Meter, UnitType.Millimeter));
             property.UnitConverter = new UnitConverter<double>(UnitType.Centimeter, UnitType.Meter);
             Assert.Equal(UnitType.Centimeter, property.Unit);
             Assert.Equal(150, property.Value, 10);
+            Assert.Contains("Unit", changed);
+            Assert.Contains("Value", changed);
         }
 
         [Fact]
