@@ -102,15 +102,14 @@ namespace BaseUtil.Net.Value
             {
                 // Discard for the adjusted flag; snapping the new limit to the step does not by
                 // itself cause a value notification.
-                bool _;
                 // The limit is snapped to the current resolution before it reaches the boundary,
                 // so Minimum always holds a value the resolution strategy has already adjusted.
-                var temp = ResolutionStrategy.GetAdjustedValue(value, out _);
+                var snappedMinimum = ResolutionStrategy.GetAdjustedValue(value, out _);
                 // Holds the boundary's locked scope while the limit changes and the current value
                 // is re-adjusted against it, so both happen inside one scope.
                 using (BoundaryStrategy.GetLockedScope())
                 {
-                    BoundaryStrategy.Minimum = temp;
+                    BoundaryStrategy.Minimum = snappedMinimum;
                     // Re-checks the current value against the new limits; when Adjust reports no
                     // change, the value is left alone and no value notification is raised.
                     var adjustedValue = Adjust(Value, out var adjusted);
@@ -133,11 +132,10 @@ namespace BaseUtil.Net.Value
             get { return BoundaryStrategy.Maximum; }
             set
             {
-                bool _;
-                var temp = ResolutionStrategy.GetAdjustedValue(value, out _);
+                var snappedMaximum = ResolutionStrategy.GetAdjustedValue(value, out _);
                 using (BoundaryStrategy.GetLockedScope())
                 {
-                    BoundaryStrategy.Maximum = temp;
+                    BoundaryStrategy.Maximum = snappedMaximum;
                     var adjustedValue = Adjust(Value, out var adjusted);
                     if (!adjusted)
                         return;
@@ -170,15 +168,14 @@ namespace BaseUtil.Net.Value
                     // read it when snapping the limits.
                     ResolutionStrategy.Value = value;
 
-                    bool _;
                     // Both limits are read through the Minimum and Maximum getters and snapped to
                     // the new step before either one is written back.
-                    var tempMin = ResolutionStrategy.GetAdjustedValue(Minimum, out _);
-                    var tempMax = ResolutionStrategy.GetAdjustedValue(Maximum, out _);
+                    var snappedMinimum = ResolutionStrategy.GetAdjustedValue(Minimum, out _);
+                    var snappedMaximum = ResolutionStrategy.GetAdjustedValue(Maximum, out _);
 
                     // Writes both limits in one call, so the boundary never holds one old and one
                     // new limit between two separate property writes.
-                    BoundaryStrategy.SetBoundaries(tempMin, tempMax);
+                    BoundaryStrategy.SetBoundaries(snappedMinimum, snappedMaximum);
                     // The current value is re-adjusted only after the limits are final, so it is
                     // checked against the re-snapped limits, not the old ones.
                     var adjustedValue = Adjust(Value, out var adjusted);
@@ -479,20 +476,20 @@ namespace BaseUtil.Net.Value
             {
                 // Limits are snapped to the current step before they are stored, as in the
                 // single-limit setters.
-                var tempMin = ResolutionStrategy.GetAdjustedValue(minimum, out _);
-                var tempMax = ResolutionStrategy.GetAdjustedValue(maximum, out _);
+                var snappedMinimum = ResolutionStrategy.GetAdjustedValue(minimum, out _);
+                var snappedMaximum = ResolutionStrategy.GetAdjustedValue(maximum, out _);
 
-                BoundaryStrategy.SetBoundaries(tempMin, tempMax);
+                BoundaryStrategy.SetBoundaries(snappedMinimum, snappedMaximum);
 
                 // This pre-adjustment runs resolution first and boundary second, the reverse of
                 // Adjust; SetValue then runs Adjust on the result once more inside
                 // InternalSetValue.
-                var tempRes = ResolutionStrategy.GetAdjustedValue(value, out _);
-                var res = BoundaryStrategy.GetAdjustedValue(tempRes, out _, out _);
+                var snappedValue = ResolutionStrategy.GetAdjustedValue(value, out _);
+                var boundedValue = BoundaryStrategy.GetAdjustedValue(snappedValue, out _, out _);
                 
                 // Calls the overridden SetValue, so the value passes IsValueChangeNeeded and
                 // Adjust before it is stored.
-                SetValue(res);
+                SetValue(boundedValue);
             }
         }
 
@@ -513,15 +510,15 @@ namespace BaseUtil.Net.Value
                 // Assigned directly, without the equality check used by the Resolution setter.
                 ResolutionStrategy.Value = resolution;
                 
-                var tempMin = ResolutionStrategy.GetAdjustedValue(minimum, out _);
-                var tempMax = ResolutionStrategy.GetAdjustedValue(maximum, out _);
+                var snappedMinimum = ResolutionStrategy.GetAdjustedValue(minimum, out _);
+                var snappedMaximum = ResolutionStrategy.GetAdjustedValue(maximum, out _);
 
-                BoundaryStrategy.SetBoundaries(tempMin, tempMax);
+                BoundaryStrategy.SetBoundaries(snappedMinimum, snappedMaximum);
                 
-                var tempRes = ResolutionStrategy.GetAdjustedValue(value, out _);
-                var res = BoundaryStrategy.GetAdjustedValue(tempRes, out _, out _);
+                var snappedValue = ResolutionStrategy.GetAdjustedValue(value, out _);
+                var boundedValue = BoundaryStrategy.GetAdjustedValue(snappedValue, out _, out _);
 
-                SetValue(res);
+                SetValue(boundedValue);
             }
         }
 
@@ -559,7 +556,7 @@ namespace BaseUtil.Net.Value
 
                 // Unsubscribing removes the strategies' references to this instance's handlers, so
                 // later strategy changes no longer raise this object's events.
-                BoundaryStrategy.MinimumChanged -= OnMinimumBoundChanged;
+                BoundaryStrategy.MinimumChanged -= OnMinimumBoundaryChanged;
                 BoundaryStrategy.MaximumChanged -= OnMaximumBoundaryChanged;
                 ResolutionStrategy.Changed -= OnResolutionChanged;
             }
@@ -585,10 +582,9 @@ namespace BaseUtil.Net.Value
 
             // The limits are passed to ValidateValues as a new List<T> built from the limits
             // object, which is enumerated to fill it.
-            var tempBoundaryList = new List<T>(boundaryValues);
-            var resValue = resolution.Value;
+            var resolutionValue = resolution.Value;
 
-            resolution.ValidateValues(tempBoundaryList, resValue);
+            resolution.ValidateValues(new List<T>(boundaryValues), resolutionValue);
 
             // The handlers are bound to NotificationLock, which the base constructor has already
             // set up by the time this runs.
@@ -602,11 +598,11 @@ namespace BaseUtil.Net.Value
 
             // Passes the raw value as both the requested and the current value, so the first store
             // compares the value against itself.
-            InternalAdjustValue(value, value, boundaryValues, resValue);
+            InternalAdjustValue(value, value, boundaryValues, resolutionValue);
 
             // Subscribing comes last, after the strategies and handlers are in place and the first
             // value is stored.
-            BoundaryStrategy.MinimumChanged += OnMinimumBoundChanged;
+            BoundaryStrategy.MinimumChanged += OnMinimumBoundaryChanged;
             BoundaryStrategy.MaximumChanged += OnMaximumBoundaryChanged;
             ResolutionStrategy.Changed += OnResolutionChanged;
         }
@@ -666,7 +662,7 @@ namespace BaseUtil.Net.Value
         /// <summary>
         /// PropertyChanged("Minimum") is raised before the lockable MinimumChanged event.
         /// </summary>
-        private void OnMinimumBoundChanged(object sender, EventArgs e)
+        private void OnMinimumBoundaryChanged(object sender, EventArgs e)
         {
             NotifyMinimumPropertyChanged();
             _minimumLockableChangeHandler.RaiseEvent();
@@ -706,9 +702,7 @@ namespace BaseUtil.Net.Value
         /// </summary>
         private T Adjust(T value, out bool adjusted)
         {
-            var limitCopy = BoundaryStrategy.GetLimitsValueCopy();
-            var copyRes = ResolutionStrategy.Value;
-            return Adjust(value, limitCopy, copyRes, out adjusted);
+            return Adjust(value, BoundaryStrategy.GetLimitsValueCopy(), ResolutionStrategy.Value, out adjusted);
         }
 
         /// <summary>
@@ -718,13 +712,13 @@ namespace BaseUtil.Net.Value
         /// </summary>
         private T Adjust(T value, Boundary<T>.BoundaryValues boundary, T resolution, out bool adjusted)
         {
-            var adjustedMin = BoundaryStrategy.GetAdjustedValue(value, boundary, out var adjusted1, out var adjusted2);
-            var adjustedRes = ResolutionStrategy.GetAdjustedValue(adjustedMin, resolution, out var adjusted3);
+            var boundedValue = BoundaryStrategy.GetAdjustedValue(value, boundary, out var belowMinimum, out var aboveMaximum);
+            var snappedValue = ResolutionStrategy.GetAdjustedValue(boundedValue, resolution, out var snapped);
 
             // Any of the three flags makes the whole adjustment count as changed: both boundary
             // flags and the resolution flag.
-            adjusted = (adjusted1 || adjusted2 || adjusted3);
-            return adjustedRes;
+            adjusted = belowMinimum || aboveMaximum || snapped;
+            return snappedValue;
         }
         #endregion
 
