@@ -40,7 +40,7 @@ namespace BaseUtil.Net.Value.Presentation
         protected override void InternalSetValue(T value)
         {
             bool activateLog = this.Logger.IsEnabled;
-            DeactivateLog();;
+            DeactivateLog();
             DebugInformation.Hook?.PreHook(value, DebugInformation);
             _delegatedSetter(value);
             DebugInformation.Hook?.PostHook(value, DebugInformation);

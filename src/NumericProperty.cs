@@ -61,7 +61,7 @@ namespace BaseUtil.Net.Value.Presentation
 		/// </summary>
 		public NumericProperty(IBoundedValue<T> boundedValue, IIncrementer<T> incrementer, IObservableValue<UnitType> unitTypeSource,
                                 INotificationLock notificationLock,
-                               BaseUtil.Net.Unit.IUnitConverter<T> unitConverter = null, [CallerMemberName]string callerName = null,
+                               IUnitConverter<T> unitConverter = null, [CallerMemberName]string callerName = null,
                                 IObservableValue<bool> externalReadOnly = null,
                                 Action valueChangedCallback = null)
             : base(notificationLock, callerName, externalReadOnly: externalReadOnly)
@@ -143,7 +143,7 @@ namespace BaseUtil.Net.Value.Presentation
 				// A source-driven unit can only change through that source.
 				if (_unitTypeSource != null)
 				{
-					throw new System.NotSupportedException("Unit type cannot be changed for this numeric property.");
+					throw new NotSupportedException("Unit type cannot be changed for this numeric property.");
 				}
 				ChangeUnitType(value);
 			}
@@ -546,12 +546,12 @@ namespace BaseUtil.Net.Value.Presentation
             // This write is then logged once, with the display-unit value.
             var isLogging = Logger.IsEnabled;
             DeactivateLog();
-            var valueToCompare = _boundedValue.Value;
+            var oldValue = _boundedValue.Value;
             // The comparison uses what the bounded value holds after the write, not the requested
             // value. So the callback fires only when the stored value really changes.
             _boundedValue.Value = _unitConverter.ConvertBack(value);
-            var convertedValueToCompare = _boundedValue.Value;
-            if(!DefaultGenericValueComparer<T>.AreEquals(valueToCompare, convertedValueToCompare))
+            var storedValue = _boundedValue.Value;
+            if(!DefaultGenericValueComparer<T>.AreEquals(oldValue, storedValue))
             {
                 _valueChangedCallback?.Invoke();
             }

@@ -67,9 +67,9 @@ namespace BaseUtil.Net.Value.Presentation.Builder
             stringBuilder.AppendLine("Contain the following items : ");
             // Items are appended on one line, each in quotes and followed by " , ", and no line
             // break is added after the last item.
-            foreach (var reechellonValue in _incrementer.Increments.AvailableValues)
+            foreach (var increment in _incrementer.Increments.AvailableValues)
             {
-                stringBuilder.Append($" \"{reechellonValue}\" , ");
+                stringBuilder.Append($" \"{increment}\" , ");
             }
         }
 

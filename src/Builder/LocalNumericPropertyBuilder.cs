@@ -203,10 +203,10 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         public NumericProperty<T> BuildResult(string debugName = null)
         {
             TransferPropertiesToInternalBuilders();
-            var boundedValueBase = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
+            var localValue = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
             return _propertyBuilder
                 .SetSourceOwnership(true)
-                .SetSourceValue(boundedValueBase)
+                .SetSourceValue(localValue)
                 .BuildResult(debugName);
         }
 
@@ -217,10 +217,10 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         public NumericProperty<T> BuildResult(int uniqueId, string debugName = null)
         {
             TransferPropertiesToInternalBuilders();
-            var boundedValueBase = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
+            var localValue = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
             return _propertyBuilder
                 .SetSourceOwnership(true)
-                .SetSourceValue(boundedValueBase)
+                .SetSourceValue(localValue)
                 .BuildResult(uniqueId, debugName);
         }
 

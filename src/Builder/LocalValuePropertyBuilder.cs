@@ -98,10 +98,10 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         public ValueProperty<T> BuildResult(string debugName = "")
         {
             TransferPropertiesToInternalBuilders();
-            var boundedValueBase = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
+            var localValue = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
             return _propertyBuilder
                 .SetSourceOwnership(true)
-                .SetSourceValue(boundedValueBase)
+                .SetSourceValue(localValue)
                 .BuildResult(debugName);
         }
 
@@ -111,10 +111,10 @@ namespace BaseUtil.Net.Value.Presentation.Builder
         public ValueProperty<T> BuildResult(int uniqueId, string debugName = "")
         {
             TransferPropertiesToInternalBuilders();
-            var boundedValueBase = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
+            var localValue = _valueBuilder.BuildResult(debugName + "_LocalObservableValue");
             return _propertyBuilder
                 .SetSourceOwnership(true)
-                .SetSourceValue(boundedValueBase)
+                .SetSourceValue(localValue)
                 .BuildResult(uniqueId, debugName);
         }
 
